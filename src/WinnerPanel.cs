@@ -1,0 +1,33 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections;
+
+public class WinnerPanel : MonoBehaviour
+{
+    private const float PANEL_SHOW_DURATION = 5.0f;
+
+    public Text amountText;
+    private PanelDisplay animator;
+
+    void Start()
+    {
+        animator = GetComponent<PanelDisplay>();
+    }
+
+    /// <summary>
+    /// Shows for PANEL_SHOW_DURATION seconds; animator is set in Start, so calling before Start
+    /// throws.
+    /// </summary>
+    public void Show(int amount)
+    {
+        amountText.text = amount + string.Empty;
+        animator.ShowNoBack();
+        StartCoroutine(AutoClose());
+    }
+
+    IEnumerator AutoClose()
+    {
+        yield return new WaitForSeconds(PANEL_SHOW_DURATION);
+        this.animator.HideNoBack();
+    }
+}
