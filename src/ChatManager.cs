@@ -28,7 +28,7 @@ public class ChatManager : MonoBehaviour {
 
     public void FeedTextToChatHistory (string chatText)
     {
-        string[] keys = chatText.Split(':');
+        string[] keys = chatText.Split(new[] { ':' }, 3);
         GameObject prefab = keys[0] == keys[1] ? chatBubblePrefabs[0] : chatBubblePrefabs[1];
         GameObject chatBubbles = (GameObject)Instantiate(prefab);
         chatBubbles.GetComponent<ChatBubble>().SetChatBubble(keys[1], keys[2]);

@@ -642,7 +642,7 @@ public class Game : MonoBehaviour
 
         // Show table details
         fixedText.text = string.Format("Blinds - {0}/{1}\n\nBuy in - {2}/{3}", Constants.CurrencyString(smallBlind), Constants.CurrencyString(this.bigBlind), Constants.CurrencyString(minBuyIn), Constants.CurrencyString(maxBuyIn));
-        tableDetailsPanel.SendMessage("Show");
+        tableDetailsPanel.SendMessage("ShowTableDetails");
     }
 
     void GameStatus(Message msg)

@@ -28,6 +28,11 @@ public class GuestRegistration
 		guestRetryCount = 0;
 		registerRetryCount = 0;
 		postRegisterCB = callback;
+		AuthenticateGuest();
+	}
+
+	private static void AuthenticateGuest()
+	{
 		Dictionary<string, string> AuthParams = new Dictionary<string, string> ();
 		AuthParams.Add("userId","guest");
 		PlayerIO.Authenticate(
@@ -85,9 +90,7 @@ public class GuestRegistration
 		}
 		else
 		{
-			// Calling RegisterNewGuest again resets both retry counters, so failures stop only at
-			// the limit because this path passes straight back through the same counter.
-			RegisterNewGuest(postRegisterCB);
+			AuthenticateGuest();
 		}
 	}
 	

@@ -39,7 +39,7 @@ public class PlayerProfile{
     /// Floor of log2(exp+2): exp 0 gives level 1, exp 2 gives level 2, exp 6 gives level 3, so each
     /// level needs about double the experience.
     /// </summary>
-    public static int Level{get{return Mathf.FloorToInt(Mathf.Log10(exp+2)/Mathf.Log10(2));}}
+    public static int Level{get{int n = exp+2, level = 0; while((n >>= 1) > 0) level++; return level;}}
     public static bool IsGuest{get{return !FB.IsLoggedIn;}}
     public static bool AnyGuestAccountFound{get{return PlayerPrefsManager.GetGuestLogin();} set{PlayerPrefsManager.SetGuestLogin(value);}}
     public static string GuestId{get{return PlayerPrefsManager.GetGuestId();} set{PlayerPrefsManager.SetGuestId(value);}}

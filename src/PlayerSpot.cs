@@ -42,6 +42,7 @@ public class PlayerSpot : MonoBehaviour
 	public static Sprite[] cardSprites;
 	private bool taken, timeOut;
 	private bool isChatDisplayed;
+	private Coroutine hideChat;
 	
 
 	#endregion
@@ -385,14 +386,14 @@ public class PlayerSpot : MonoBehaviour
 
 	void ShowMessage(string msg)
 	{
-	    // A new message replaces the old bubble text. The earlier hide coroutine still runs, so it
-	    // can close the new bubble early.
+	    // A new message replaces the old bubble text and stops the earlier hide coroutine.
 	    if (isChatDisplayed)
 	    {
+            StopCoroutine(hideChat);
             OffChatBubble();
 	    }
 	    SetChatText(msg);
-	    StartCoroutine(HideChatBubble());
+	    hideChat = StartCoroutine(HideChatBubble());
 	}
 	private void SetChatText(string text)
 	{

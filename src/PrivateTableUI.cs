@@ -18,10 +18,12 @@ public class PrivateTableUI : MonoBehaviour
 
     public void BtnShowPrivateTablePanel()
     {
+        GetComponent<PanelDisplay>().Show();
     }
 
     public void BtnHidePrivateTablePanel()
     {
+        GetComponent<PanelDisplay>().Hide();
     }
 
     /// <summary>

@@ -85,9 +85,7 @@ public class Settings : MonoBehaviour{
 
     #region Button Callalbcks
     public void OnMusicStatusChange(){
-        // The volume comes from the stored status before the new toggle value is saved, so it
-        // follows the previous setting.
-        AudioListener.volume = PlayerPrefsManager.GetMusicStatus()?1:0;
+        AudioListener.volume = musicToggle.IsOn?1:0;
         PlayerPrefsManager.SetMusicStatus(musicToggle.IsOn);
     }
     public void OnVibrationStatusChange(){

@@ -146,6 +146,7 @@ public class Store : MonoBehaviour {
 
     void SetItemsPrice(){
         for(int i=0;i<Constants._ItemIds.Length;i++){
+            itemPriceLabels[i].text = PokerStoreInterface._instance.GetItemPrice(Constants._ItemIds[i]);
         }
     }
 }

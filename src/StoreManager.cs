@@ -23,8 +23,7 @@ public class StoreManager {
 
     public static void ConsumeProduct(string itemId){
         if(StoreInventory.GetItemBalance(itemId) > 0){
-            // Takes 0 of the item, so the balance shown is not actually reduced.
-            StoreInventory.TakeItem(itemId, 0);
+            StoreInventory.TakeItem(itemId, 1);
         }
     }
 

@@ -14,7 +14,6 @@ public class TableDetailsPanel : MonoBehaviour {
 
 	public void ToggelPanel()
 	{
-		// Only tracks the open state locally; ShowTableDetails opens without setting it.
 		if (open)
 		{
 			animController.Play ("Close");
@@ -34,6 +33,7 @@ public class TableDetailsPanel : MonoBehaviour {
 		if (!gameObject.activeSelf)
 			gameObject.SetActive (true);
 		animController.Play ("Open");
+		open = true;
 	}
 
 }

@@ -287,8 +287,8 @@ public class Tournament : MonoBehaviour {
             if (activePlayers[currentTurn] == selfId)
             {
                 // The first press opens the raise panel and sets its slider limits; pressing again
-                // while it is hidden sends the slider value.
-                if (raisePanel.activeInHierarchy)
+                // while it is shown sends the slider value.
+                if (raisePanel.transform.localScale.x == 0)
                 {
                     raisePanel.SendMessage("Show");
                     // The maximum raise is the lower of the current bet plus hand money and the
@@ -578,7 +578,7 @@ public class Tournament : MonoBehaviour {
             players.Add(pId, newPlayer);
             selfId = pId;
             fixedText.text = string.Format("Blinds - {0}/{1}\n\nMin amount to play - {2}", Constants.CurrencyString(smallBlind), Constants.CurrencyString(this.bigBlind), Constants.CurrencyString(minBuyIn));
-            tableDetailsPanel.SendMessage("Show");
+            tableDetailsPanel.SendMessage("ShowTableDetails");
         }
 
         void GameStatus(Message msg)
@@ -765,7 +765,7 @@ public class Tournament : MonoBehaviour {
             }
             if (!tableDetailsShown)
             {
-                tableDetailsPanel.SendMessage("Show");
+                tableDetailsPanel.SendMessage("ShowTableDetails");
                 tableDetailsShown = true;
             }
         }
@@ -778,7 +778,7 @@ public class Tournament : MonoBehaviour {
             // Welcome.
             minBuyIn = bigBlind * 10;
             fixedText.text = string.Format("Blinds - {0}/{1}\n\nMin amount to play - {2}", smallBlind, this.bigBlind, minBuyIn);
-            tableDetailsPanel.SendMessage("Show");
+            tableDetailsPanel.SendMessage("ShowTableDetails");
         }
 
         void StopRoundStart()

@@ -1,0 +1,8 @@
+public enum CardSuit
+{
+    None = -1,
+    Clubs = 0,
+    Diamonds = 1,
+    Hearts = 2,
+    Spades = 3
+}

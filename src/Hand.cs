@@ -1,0 +1,6 @@
+/// <summary>
+/// Placeholder for a player's hand; Player only creates one.
+/// </summary>
+public class Hand
+{
+}
