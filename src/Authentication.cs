@@ -45,8 +45,6 @@ public class Authentication : MonoBehaviour
     private void OnLoginSuccess(Client client)
     {
         Constants.client = client;
-        if (IsTest)
-            client.Multiplayer.DevelopmentServer = new ServerEndpoint("192.168.1.60", 8184);
 
         DatabaseManager.GetUserDetails(client, client.ConnectUserId, delegate (DatabaseObject result)
         {
