@@ -127,6 +127,7 @@ namespace UnityEngine
             foreach (GameObject go in prefabs)
                 DestroyNow(go);
             prefabs.Clear();
+            context.RunPosted(); // disconnects made in OnDestroy reach the server
             roots.Clear();
             behaviours.Clear();
             coroutines.Clear();
