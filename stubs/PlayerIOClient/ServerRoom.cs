@@ -15,7 +15,6 @@ namespace PlayerIOClient
         public Dictionary<string, string> RoomData = new Dictionary<string, string>();
         public readonly List<RoomUser> Users = new List<RoomUser>();
         public bool Closed;
-        readonly SynchronizationContext context = SynchronizationContext.Current;
 
         /// <summary>JoinRoom answers RoomIsFull when Users.Count has reached this.</summary>
         public virtual int MaxUsers => int.MaxValue;
@@ -27,6 +26,7 @@ namespace PlayerIOClient
         /// <summary>Runs action on the main thread after seconds, unless the room has closed by then.</summary>
         public void Schedule(double seconds, Action action)
         {
+            SynchronizationContext context = SynchronizationContext.Current;
             Task.Delay(TimeSpan.FromSeconds(seconds)).ContinueWith(_ =>
             {
                 SendOrPostCallback run = s => { if (!Closed) action(); };
