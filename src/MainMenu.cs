@@ -114,7 +114,7 @@ public class MainMenu : MonoBehaviour
 			    || LevelManager.PreviousLevelName == "Tournament")
 			{
 				// coinsChange is old minus new, so a positive value reads as "lost".
-				string tMessage = PlayerProfile.coinsChange > 0 ? "lost " : "earned ";
+				string tMessage = PlayerProfile.coinsChange > 0 ? "lost" : "earned";
 				
 				string message = string.Format("You {0} {1} in your last match." ,
 				                               tMessage, Constants.CurrencyString(Mathf.Abs(PlayerProfile.coinsChange)));
