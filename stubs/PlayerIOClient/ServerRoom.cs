@@ -26,17 +26,8 @@ namespace PlayerIOClient
         /// <summary>Runs action on the main thread after seconds, unless the room has closed by then.</summary>
         public void Schedule(double seconds, Action action)
         {
-            SynchronizationContext context = SynchronizationContext.Current;
-            Task.Delay(TimeSpan.FromSeconds(seconds)).ContinueWith(_ =>
-            {
-                SendOrPostCallback run = s => { if (!Closed) action(); };
-                if (context != null) context.Post(run, null); else run(null);
-            });
-        }
-
-        public void Broadcast(string type, params object[] args)
-        {
-            foreach (RoomUser user in Users.ToArray()) user.Send(type, args);
+            SynchronizationContext context = GameServer.Context();
+            Task.Delay(TimeSpan.FromSeconds(seconds)).ContinueWith(_ => context.Post(s => { if (!Closed) action(); }, null));
         }
     }
 

@@ -79,12 +79,7 @@ namespace UnityEngine
 
         public static void RunFor(double seconds)
         {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (watch.Elapsed.TotalSeconds < seconds)
-            {
-                Frame();
-                Thread.Sleep(10);
-            }
+            RunUntil(() => false, seconds);
         }
 
         public static bool RunUntil(Func<bool> condition, double timeoutSeconds)
