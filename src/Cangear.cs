@@ -131,8 +131,9 @@ public class Cangear : MonoBehaviour
             return;
         if (!int.TryParse(coinsInputField.text, out coin_text) || coin_text <= 0)
             return;
-        if (PlayerProfile.Coins > coin_text)
+        if (PlayerProfile.Coins >= coin_text)
         {
+            int points = coin_text;
             ParseObject gameScore = new ParseObject("App_tokens");
             gameScore["points"] = coin_text;
             gameScore["app_user"] = PlayerProfile.UniqueId;
@@ -140,6 +141,7 @@ public class Cangear : MonoBehaviour
             gameScore["avaliable"] = true;
             gameScore.SaveAsync().ContinueWith(t =>
             {
+                coin_text = points;
                 objectId = gameScore.ObjectId;
                 DoneSave = true;
             });
@@ -161,6 +163,11 @@ public class Cangear : MonoBehaviour
             objectId = null;
             DoneSave = false;
             coinsInputField.text = string.Empty;
+        }
+        else if (DoneSave == true && objectId == null)
+        {
+            DoneSave = false;
+            msgBox.Show("Network error.\nTry again later.", null, PokerUI.MessageBoxType.NONE, true);
         }
     }
 }

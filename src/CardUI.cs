@@ -50,6 +50,7 @@ public class CardUI : MonoBehaviour {
 
 		this.scaleFrom = this.transform.localScale;
 		this.scaleTo = scaleTo;
+		this.scaleDur = duration;
 		this.onComplete = onComplete;
 		this.startTime = Time.time;
 

@@ -56,7 +56,7 @@ public class FadeEffect : MonoBehaviour
     /// </summary>
     void FadeInComplete()
     {
-        FadeOut();
+        FadeOut(onFadeOutCompleted);
         if (onFadeInCompleted != null)
         {
             onFadeInCompleted();
@@ -87,6 +87,7 @@ public class FadeEffect : MonoBehaviour
     public void FadeOut(System.Action fadeOutCallback = null, float duration = 1.0f)
     {
         this.gameObject.SetActive(true);
+        onFadeOutCompleted = fadeOutCallback;
         StartTween(new Color(1f, 1f, 1f, 1f), new Color(1f, 1f, 1f, 0f), duration, FadeOutComplete);
     }
 

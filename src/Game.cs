@@ -745,7 +745,7 @@ public class Game : MonoBehaviour
 
             // Same pot layout as in PotOps. It runs here because pots are rebuilt from the status
             // snapshot.
-            int start5 = (5 - pots.Count) / 2;
+            int start5 = Mathf.Max((5 - pots.Count) / 2, 0);
 
             for (int i = 0; i < Mathf.Min(pots.Count, 5); ++i)
             {
@@ -1252,7 +1252,7 @@ public class Game : MonoBehaviour
 
         // Centres up to five pots on the first row. Example: 3 pots gives (5 - 3) / 2 = 1, so they
         // use slots 1, 2 and 3.
-        int start5 = (5 - pots.Count) / 2;
+        int start5 = Mathf.Max((5 - pots.Count) / 2, 0);
 
         for (int i = 0; i < Mathf.Min(pots.Count, 5); ++i)
         {
@@ -1272,7 +1272,7 @@ public class Game : MonoBehaviour
         if (MAX_SEAT == 9 && pots.Count > 5)
         {
             int start4 = (4 - (pots.Count - 5)) / 2;
-            for (int i = 5; i < pots.Count; ++i)
+            for (int i = 5; i < Mathf.Min(pots.Count, 9); ++i)
             {
                 pots[i].transform.localPosition = potPos9[start4 + i];
             }
@@ -1715,17 +1715,19 @@ public class Game : MonoBehaviour
     {
         Debug.Log("Joining new room : " + newRoomId);
 
-        // The flag must be set before Disconnect, because that call ends up in OnDisconnect, which
-        // decides between rejoining and returning to the menu.
+        // The flag and the new id must be set before Disconnect, because that call ends up in
+        // OnDisconnect, which decides between rejoining roomId and returning to the menu.
         switchingRoom = true;
+        roomId = newRoomId;
         gameConnection.Disconnect();
         gameConnection.OnMessage -= OnMessage;
-        roomId = newRoomId;
     }
 
     void OnRoomListFailed(PlayerIOError playerIOError)
     {
-
+        uiPanel.SetActive(false);
+        searchingRoom = false;
+        switchingRoom = false;
     }
 
     void OnRoomCreated(string newRoomId)
@@ -1735,7 +1737,7 @@ public class Game : MonoBehaviour
 
     void OnRoomCrationFaied(PlayerIOError playerIoError)
     {
-
+        OnRoomListFailed(playerIoError);
     }
 
     void OnRoomJoinSuccess(Connection connection)

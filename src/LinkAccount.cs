@@ -129,7 +129,9 @@ public class LinkAccount : MonoBehaviour
 	}
 	
 	private void OnMergeFailed (PlayerIOError error) 
-	{}
+	{
+		popUpBox.SetErrorMessage(error.Message);
+	}
 
 	private void OnAuthSuccess (Client client)
 	{
@@ -241,6 +243,10 @@ public class LinkAccount : MonoBehaviour
 	public void BtnClose ()
 	{
 		canceled = true;
+		if (mergeRoomConn != null)
+			mergeRoomConn.Disconnect ();
+		if (loginConnection != null)
+			loginConnection.Disconnect ();
 		if (FB.IsLoggedIn)
 		{
 			FB.Logout ();

@@ -270,7 +270,7 @@ public class PlayerSpot : MonoBehaviour
 			}
 			else
 			{
-				WebImageManager.LoadPicture(p.UniqueId.Remove(0,2),defaultImg ,this, ImageCallback, 128, 128);
+				WebImageManager.LoadPicture(p.UniqueId.Remove(0,2),defaultImg ,this, tex => { if(p == player) ImageCallback(tex); }, 128, 128);
 			}
 		} );
 	}

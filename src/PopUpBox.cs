@@ -14,11 +14,12 @@ public class PopUpBox : MonoBehaviour
     /// </summary>
     public void ShowPopUp(string msg, int popUpType = 0, float popUpVisible = 1.0f)
     {
+        StopAllCoroutines();
         msgText.text = msg;
         animator.Play("Open");
+        closeButton.gameObject.SetActive(popUpType == 0);
         if (popUpType != 0)
         {
-            closeButton.gameObject.SetActive(false);
             StartCoroutine(ClosePopUp(popUpVisible));
         }
     }

@@ -106,7 +106,8 @@ public class SmoothText : MonoBehaviour
 	//Use the following function to tween the amount on the text
 	public void TweenAmountBy(int amount, float time = 1.0f, Action onFinish = null)
 	{
-		string amountStr = this.txtString.Remove(0);
+		string amountStr = this.txtString.Replace("$", string.Empty);
+		int.TryParse(amountStr, NumberStyles.Currency, CultureInfo.CreateSpecificCulture("en-US") ,out currentValue);
         Debug.Log(amountStr);
         Tween(currentValue, currentValue + amount, time);
         onTweenFinish = onFinish;

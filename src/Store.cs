@@ -16,6 +16,7 @@ public class Store : MonoBehaviour {
 
     Connection connection = null;
     string consumeProduct = string.Empty;
+    bool joinFailed = false;
 
     void Awake(){
         // Static flag, so reset it in case an earlier visit left a purchase marked in progress.
@@ -56,8 +57,8 @@ public class Store : MonoBehaviour {
     #region Button Events
     public void BtnBack(){
         // Leaving is blocked while a purchase is in progress or the connection panel is still
-        // shown, so a server reply is not lost.
-        if(isPurchasing || initializePanel.activeSelf){
+        // shown for a join in progress, so a server reply is not lost.
+        if(isPurchasing || initializePanel.activeSelf && !joinFailed){
             return;
         }
         if(connection != null){
@@ -118,6 +119,7 @@ public class Store : MonoBehaviour {
     }
 
     void OnPurchaseRoomJoinFailed(PlayerIOError playerIOError){
+        joinFailed = true;
         SetMessageToInitializePanel(TextConstants.STORE_FAILED_TO_CONNECT);
     }
 

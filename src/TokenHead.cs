@@ -15,13 +15,13 @@ public class TokenHead : MonoBehaviour {
 	private IEnumerator Moving(Vector3 targetPosition)
 	{
 		// The direction is fixed at the start, and the token moves at 100 units per second until
-		// it is within sqrt(0.5) of the target. At that speed one frame can step past that radius;
-		// it then moves away and never stops.
+		// it is within sqrt(0.5) of the target. A step never goes past the target, so it stops
+		// there.
 		Vector3 dir = (targetPosition - transform.position).normalized;
 		float dis = (targetPosition - transform.position).sqrMagnitude;
 		while(dis>=0.5f)
 		{
-			transform.position = transform.position + dir * movingSpeed * Time.deltaTime;
+			transform.position = transform.position + dir * Mathf.Min(movingSpeed * Time.deltaTime, Mathf.Sqrt(dis));
 			dis = (targetPosition - transform.position).sqrMagnitude;
 			yield return null;
 		}

@@ -1031,7 +1031,7 @@ public class Tournament : MonoBehaviour {
 
             // Centers up to five pots on the first row of potPos9. Three pots give startCell (5 -
             // 3) / 2 = 1, which uses cells 1 to 3.
-            int startCell = (5 - this.pots.Count) / 2;
+            int startCell = Mathf.Max((5 - this.pots.Count) / 2, 0);
             for (int i = 0; i < Mathf.Min(this.pots.Count, 5); i++)
             {
                 this.pots[i].transform.localPosition = potPos9[startCell + i];
@@ -1041,7 +1041,7 @@ public class Tournament : MonoBehaviour {
             if (MAX_SEAT == 9 && this.pots.Count > 5)
             {
                 startCell = (4 - (this.pots.Count - 5)) / 2;
-                for (int i = 5; i < this.pots.Count; i++)
+                for (int i = 5; i < Mathf.Min(this.pots.Count, 9); i++)
                 {
                     this.pots[i].transform.localPosition = potPos9[startCell + i];
                 }
@@ -1452,8 +1452,9 @@ public class Tournament : MonoBehaviour {
         void JoinNewRoom(string newRoomId)
         {
             roomId = newRoomId;
-            // The old connection is dropped before joining. OnDisconnect then goes to the main
-            // menu unless switchingRoom is true.
+            // The old connection is dropped before joining. switchingRoom keeps OnDisconnect from
+            // going to the main menu.
+            switchingRoom = true;
             gameConnection.Disconnect();
             RoomManager.JoinRoom(client, roomId, joinData, OnRoomJoinSuccess, OnRoomJoinFail);
         }

@@ -186,6 +186,7 @@ public class TournamentUI : MonoBehaviour
 
     void OnRoomListFailed(PlayerIOError playerIOError)
     {
+        searching = false;
         uiOverlay.SetActive(false);
     }
 
@@ -199,6 +200,7 @@ public class TournamentUI : MonoBehaviour
     void OnRoomCreationFailed(PlayerIOError playerIOError)
     {
         Debug.Log("OnRoomCreationFailed : " + playerIOError.Message);
+        joining = false;
         uiOverlay.SetActive(false);
     }
 
@@ -217,6 +219,7 @@ public class TournamentUI : MonoBehaviour
     void OnRoomJoinFailed(PlayerIOError playerIOError)
     {
         Debug.Log("OnRoomJoinFailed : " + playerIOError.Message);
+        joining = false;
         uiOverlay.SetActive(false);
     }
 

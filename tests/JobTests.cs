@@ -248,6 +248,16 @@ public class JobTests
             Assert.Equal(2500, coupon.RootElement.GetProperty("points").GetInt32());
             Assert.Equal(PlayerProfile.UniqueId, coupon.RootElement.GetProperty("app_user").GetString());
         }
+
+        // Issue 15, find 10: an amount refused while a coupon is being saved leaves that coupon's
+        // value alone.
+        Run("click Canvas/MessageBox/OK");
+        Run("type Canvas/Panel/Coins 1000");
+        Run("click Canvas/Panel/Redeem");
+        Run("type Canvas/Panel/Coins 20000");
+        Run("click Canvas/Panel/Redeem");
+        Assert.True(Until(() => Box() != null && Box().StartsWith("Valid for 1000.\nCupon: "), 10));
+        Assert.Equal("Coins $7,500", Text("Canvas/Panel/Points"));
     }
 
     [Fact]

@@ -20,6 +20,7 @@ namespace PokerUI
         public void OpenPanel(string msg = "")
         {
             msgText.text = msg;
+            loadingCircle.SetActive(true);
             animController.ShowNoBack();
         }
 

@@ -165,9 +165,19 @@ namespace UnityEngine
             return a < b ? a : b;
         }
 
+        public static int Max(int a, int b)
+        {
+            return a > b ? a : b;
+        }
+
         public static int Abs(int value)
         {
             return Math.Abs(value);
+        }
+
+        public static float Sqrt(float f)
+        {
+            return (float)Math.Sqrt(f);
         }
 
         public static float Clamp(float value, float min, float max)
