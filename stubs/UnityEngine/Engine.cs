@@ -112,6 +112,8 @@ namespace UnityEngine
         // As if the game quit and started again.
         public static void Reset()
         {
+            // What runs here posts to the engine's context (then cleared), not to the caller's.
+            SynchronizationContext.SetSynchronizationContext(context);
             foreach (MonoBehaviour b in behaviours.ToArray())
             {
                 if (Live(b))
