@@ -1,4 +1,4 @@
-// Rule tests: the rules and branches the jobs rest on, through the first commit's own scripts.
+// Rule tests: the rules and branches the jobs rest on, through the game's own scripts.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -53,7 +53,7 @@ public class RuleTests
         }
     }
 
-    // Mend 9: floor(log2(exp + 2)) exactly; Log10 rounding gave 4 at exp 30.
+    // floor(log2(exp + 2)) exactly: exp 30 gives 5, where Log10 rounding gave 4.
     [Theory]
     [InlineData(0, 1)]
     [InlineData(2, 2)]
@@ -138,7 +138,7 @@ public class RuleTests
         Assert.Equal("1", rank.text);
         // No list at all (the service failed): the error text shows.
         Assert.False(board.errorText.gameObject.activeSelf);
-        board.SendMessage("OnLeaderboardRetrive", (object)null);
+        board.SendMessage("OnLeaderboardRetrive", null);
         Assert.True(board.errorText.gameObject.activeSelf);
     }
 
@@ -196,7 +196,7 @@ public class RuleTests
         Assert.NotEqual(next, PlayerProfile.GuestId);
     }
 
-    // Mend 10. The stand-in's "guestregister" never refuses, so the guest step's failure handler is
+    // The stand-in's "guestregister" never refuses, so the guest step's failure handler is
     // called as the service would call it, with an error the service really gave.
     [Fact]
     public void GuestRegistrationGuestStepReportsFalseOnceAfterThreeFailures()

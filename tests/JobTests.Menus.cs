@@ -1,4 +1,4 @@
-// One test a job (../shared/DESIGN.md, "Jobs"), jobs 1 to 10: each starts from its level through the
+// The menus and the account, one test a job: each starts from its level through the
 // host's level builders, drives it with the host's commands and checks what the user sees.
 using System;
 using System.Collections.Generic;
@@ -13,14 +13,14 @@ using Xunit;
 using static RuleTests;
 using static Session;
 
-public class JobTests
+public partial class JobTests
 {
     const string Coin = "Canvas/BottomPanel/CoinDetails/Coin";
     const string Nick = "Canvas/BottomPanel/BasicDetails/Name";
     const string Pic = "Canvas/BottomPanel/BasicDetails/ProfilePic";
 
     [Fact]
-    public void Job01_StartUp_SplashThenSignUp()
+    public void StartUp_SplashThenSignUp()
     {
         Engine.Reset();
         Levels.RegisterAll();
@@ -36,7 +36,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job02_GuestSignUp_InvalidNickname_TakenNickname()
+    public void GuestSignUp_InvalidNickname_TakenNickname()
     {
         Start();
         Run("type Canvas/SignUp/Nickname 1abcdef");
@@ -60,7 +60,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job03_AfterLogoutTheStoredGuestLogsIn()
+    public void AfterLogoutTheStoredGuestLogsIn()
     {
         string name = SignUp();
         string guest = PlayerProfile.GuestId;
@@ -76,7 +76,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job04_MainMenuShowsTheServersProfile_AndTheCoinsLostAtATable()
+    public void MainMenuShowsTheServersProfile_AndTheCoinsLostAtATable()
     {
         SignUp();
         // The lobby refresh: 10,000 to start and the day's reward of 1,000.
@@ -102,7 +102,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job05_DailyRewardWindowOnceADay_AndLoginTimer()
+    public void DailyRewardWindowOnceADay_AndLoginTimer()
     {
         SignUp();
         Assert.True(Until(() => Open("Canvas/RewardWindow")));
@@ -123,7 +123,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job06_LeaderboardRanksTheWinners()
+    public void LeaderboardRanksTheWinners()
     {
         SignUp();
         // Twenty players, each at a table of their own, go all in against the stand-in opponent;
@@ -172,7 +172,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job07_StorePaidPurchaseCreditsCoins_UnpaidIsCancelled()
+    public void StorePaidPurchaseCreditsCoins_UnpaidIsCancelled()
     {
         SignUp();
         Menu("Store", "Store");
@@ -190,7 +190,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job08_Settings_NoChange_InvalidName_SaveNameAndAvatar_SwitchKept()
+    public void Settings_NoChange_InvalidName_SaveNameAndAvatar_SwitchKept()
     {
         string name = SignUp();
         Menu("Settings", "Settings");
@@ -223,7 +223,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job09_CanjeIssuesACouponThroughParseServer_NotBeyondTheCoins()
+    public void CanjeIssuesACouponThroughParseServer_NotBeyondTheCoins()
     {
         SignUp();
         Menu("Canje", "Canje");
@@ -249,7 +249,7 @@ public class JobTests
             Assert.Equal(PlayerProfile.UniqueId, coupon.RootElement.GetProperty("app_user").GetString());
         }
 
-        // Issue 15, find 10: an amount refused while a coupon is being saved leaves that coupon's
+        // An amount refused while a coupon is being saved leaves that coupon's
         // value alone.
         Run("click Canvas/MessageBox/OK");
         Run("type Canvas/Panel/Coins 1000");
@@ -261,7 +261,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job10_FacebookLink_NewUserTakesTheGuest_ExistingUserKeepsItsOwn()
+    public void FacebookLink_NewUserTakesTheGuest_ExistingUserKeepsItsOwn()
     {
         string fbId = Unique("7");
         Environment.SetEnvironmentVariable("FB_USER_ID", fbId);

@@ -1,4 +1,4 @@
-// The ten mends of issue 9 and the table's seat rotation; each mend's test fails on the first commit.
+// The rules of the levels' screens and the table's seat rotation.
 using System.Collections.Generic;
 using PlayerIOClient;
 using Soomla.Store;
@@ -6,10 +6,10 @@ using UnityEngine;
 using Xunit;
 using static RuleTests;
 
-public class RuleMendTests
+public class ScreenRuleTests
 {
     [Fact]
-    public void Mend1_StoreShowsEachItemsPrice()
+    public void StoreShowsEachItemsPrice()
     {
         Boot();
         Load("Store");
@@ -18,7 +18,7 @@ public class RuleMendTests
     }
 
     [Fact]
-    public void Mend2_PrivateTableButtonsShowAndHideTheirPanel()
+    public void PrivateTableButtonsShowAndHideTheirPanel()
     {
         Engine.Reset();
         AnimationStatics.PopupShowHideCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
@@ -33,7 +33,7 @@ public class RuleMendTests
     }
 
     [Fact]
-    public void Mend3_WelcomeOpensTableDetailsAndTheNextToggleClosesThem()
+    public void WelcomeOpensTableDetailsAndTheNextToggleClosesThem()
     {
         Boot();
         foreach (string level in new[] { "Game", "Tournament" })
@@ -62,7 +62,7 @@ public class RuleMendTests
     }
 
     [Fact]
-    public void Mend4_TournamentRaiseOpensThePanelThenSendsTheRaise_AndSeatsRotate()
+    public void TournamentRaiseOpensThePanelThenSendsTheRaise_AndSeatsRotate()
     {
         Boot();
         Dictionary<string, string> data = TableData("9");
@@ -92,7 +92,7 @@ public class RuleMendTests
     }
 
     [Fact]
-    public void Mend5_MusicToggleSetsTheVolumeFromItsNewState()
+    public void MusicToggleSetsTheVolumeFromItsNewState()
     {
         Boot();
         Load("Settings");
@@ -106,7 +106,7 @@ public class RuleMendTests
     }
 
     [Fact]
-    public void Mend6_ConsumingABoughtPackTakesOne()
+    public void ConsumingABoughtPackTakesOne()
     {
         Engine.Reset();
         Engine.Frame();
@@ -122,7 +122,7 @@ public class RuleMendTests
     }
 
     [Fact]
-    public void Mend7_ANewChatMessageKeepsItsBubbleForTheFullTime()
+    public void ANewChatMessageKeepsItsBubbleForTheFullTime()
     {
         Engine.Reset();
         GameObject seat = new GameObject("Seat");
@@ -145,8 +145,6 @@ public class RuleMendTests
         Assert.Equal("second", text.text);
         Assert.True(Engine.RunUntil(() => !bubble.activeSelf, 1.5));
     }
-
-    // Mend 8 and mend 9 are in RuleTests (chat history split, level from exp); mend 10 too (guest step).
 
     [Fact]
     public void SeatsRotateSoTheLocalPlayerSitsInTheMiddle()

@@ -1,4 +1,4 @@
-// One test a job, jobs 11 to 16 (the tables, the back key, the panels, the screen aspect). The
+// The tables, the back key, the panels and the screen aspect, one test a job. The
 // server stand-in shuffles at random and its opponent only checks or calls, so a showdown's winner
 // cannot be chosen: where a result depends on it, the test checks the outcome that came.
 using System.Collections.Generic;
@@ -10,10 +10,10 @@ using Xunit;
 using static RuleTests;
 using static Session;
 
-public class JobTests2
+public partial class JobTests
 {
     [Fact]
-    public void Job11_Tournament_TierAndSpeed_JoinsTheWaitingRoom_AllInToTheEnd()
+    public void Tournament_TierAndSpeed_JoinsTheWaitingRoom_AllInToTheEnd()
     {
         string name = SignUp();
         // Someone waits (unseated) at a fast tier-0 tournament.
@@ -62,7 +62,7 @@ public class JobTests2
     }
 
     [Fact]
-    public void Job12_PrivateTableByCode_EmptyUnknownFull_ThenItsOwnTable()
+    public void PrivateTableByCode_EmptyUnknownFull_ThenItsOwnTable()
     {
         SignUp();
         Run("click \"Canvas/BottomPanel/Button Panel/PrivateTable\"");
@@ -89,9 +89,10 @@ public class JobTests2
         Engine.Frame();
     }
 
-    // Back to the lobby is in job 4, chat in job 15; out of money in job 11 when we lose there.
+    // Back to the lobby is in MainMenuShowsTheServersProfile_AndTheCoinsLostAtATable, chat in
+    // ProfileHelpDetailsAndChatPanels_ChatBubbleAndHistory; out of money in the tournament test when we lose there.
     [Fact]
-    public void Job13_TablePlay_BlindsDealRaiseStreetsShowdown_Fold_Timeout_StandUp()
+    public void TablePlay_BlindsDealRaiseStreetsShowdown_Fold_Timeout_StandUp()
     {
         string name = SignUp();
         JoinPrivate("1234", "PrivateRoom");
@@ -155,7 +156,7 @@ public class JobTests2
     }
 
     [Fact]
-    public void Job14_BackKeyOnEachLevel()
+    public void BackKeyOnEachLevel()
     {
         Start();
         Run("back");
@@ -191,7 +192,7 @@ public class JobTests2
     }
 
     [Fact]
-    public void Job15_ProfileHelpDetailsAndChatPanels_ChatBubbleAndHistory()
+    public void ProfileHelpDetailsAndChatPanels_ChatBubbleAndHistory()
     {
         string name = SignUp();
         Animator profile = GameObject.Find("Canvas/ProfilePanel").GetComponent<Animator>();
@@ -228,7 +229,7 @@ public class JobTests2
     }
 
     [Fact]
-    public void Job16_FourThirdsScreen_PanelsAndCameraAtLevelStart()
+    public void FourThirdsScreen_PanelsAndCameraAtLevelStart()
     {
         Screen.width = 1024;
         Screen.height = 768;
