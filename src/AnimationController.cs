@@ -41,7 +41,7 @@ public class AnimationController : MonoBehaviour
     {
         animator.speed = 1.0f;
 
-        if (animator.enabled == false && false == isStoped)
+        if (!animator.enabled && !isStoped)
         {
             animator.enabled = true;
         }

@@ -46,8 +46,7 @@ public class Crown : MonoBehaviour {
                 if (direction == -1)
                     t = 1f - t;
 
-                float s = 1f;
-                s = AnimationStatics.CrownShowHide.Evaluate(t) * maxScale;
+                float s = AnimationStatics.CrownShowHide.Evaluate(t) * maxScale;
 
                 transform.localScale = new Vector3(s, s, 1f); 
             }
