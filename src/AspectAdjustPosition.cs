@@ -37,10 +37,10 @@ public class AspectAdjustPosition : MonoBehaviour
 
     static bool IsApproxEqual(float a, float b)
     {
-        float den = a - b;
+        float diff = a - b;
         // Squared difference within 0.00001, so a tolerance of about 0.003; 1.6 and 1.6667 stay
         // apart.
-        if(den*den <= 0.00001f)
+        if(diff*diff <= 0.00001f)
             return true;
         return false;
     }

@@ -7,27 +7,27 @@ public class WinnerPanel : MonoBehaviour
     private const float PANEL_SHOW_DURATION = 5.0f;
 
     public Text amountText;
-    private PanelDisplay animator;
+    private PanelDisplay panelDisplay;
 
     void Start()
     {
-        animator = GetComponent<PanelDisplay>();
+        panelDisplay = GetComponent<PanelDisplay>();
     }
 
     /// <summary>
-    /// Shows for PANEL_SHOW_DURATION seconds; animator is set in Start, so calling before Start
+    /// Shows for PANEL_SHOW_DURATION seconds; panelDisplay is set in Start, so calling before Start
     /// throws.
     /// </summary>
     public void Show(int amount)
     {
         amountText.text = amount + string.Empty;
-        animator.ShowNoBack();
+        panelDisplay.ShowNoBack();
         StartCoroutine(AutoClose());
     }
 
     IEnumerator AutoClose()
     {
         yield return new WaitForSeconds(PANEL_SHOW_DURATION);
-        this.animator.HideNoBack();
+        this.panelDisplay.HideNoBack();
     }
 }
