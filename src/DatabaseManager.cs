@@ -10,11 +10,9 @@ public class DatabaseManager
     /// </summary>
     public static void GetUserDetails(Client client, string key, Callback<DatabaseObject> callback)
     {
-        string table = "PlayerObjects";
-
         Debug.Log("Getting data for " + key);
 
-        client.BigDB.Load(table, key,
+        client.BigDB.Load(Constants.PLAYER_TABLE_NAME, key,
             delegate (DatabaseObject result)
             {
                 if (result != null)
@@ -55,7 +53,7 @@ public class DatabaseManager
             uid = "simple" + uid;
         }
 
-        client.BigDB.Load("Leaderboard", uid,
+        client.BigDB.Load(Constants.LEADERBOARD_TABLE_NAME, uid,
             delegate (DatabaseObject result)
             {
                 // Callback gets 0 for a missing entry and -1 on error, so callers can tell them
@@ -87,7 +85,7 @@ public class DatabaseManager
     /// </summary>
     public static void RetrieveLeaderboard(Client client, int maxLimit, Callback<DatabaseObject[]> callback = null)
     {
-        client.BigDB.LoadRange("Leaderboard", "Amount", null, null, null, maxLimit, (DatabaseObject[] scoreList) =>
+        client.BigDB.LoadRange(Constants.LEADERBOARD_TABLE_NAME, "Amount", null, null, null, maxLimit, (DatabaseObject[] scoreList) =>
                                {
             if (callback != null)
             {
