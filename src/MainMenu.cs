@@ -12,7 +12,6 @@ public class MainMenu : MonoBehaviour
 	public PokerUI.MessageBox msgBox;
 	public Text timerLable;
 
-	private string selectedRoom;
 	public GameObject uiOverlay;
 
 	#region IN_BUILT_CALLS
@@ -58,7 +57,7 @@ public class MainMenu : MonoBehaviour
 
 	private void SetPlayerDetails ()
 	{
-		GameObject tTempGO;
+		GameObject tCardPanel;
 
 		// Upadate profile picture
 		GameObject.Find ("Canvas/BottomPanel/BasicDetails/ProfilePic").GetComponent<Image>().sprite 
@@ -83,27 +82,27 @@ public class MainMenu : MonoBehaviour
 		GameObject.Find ("Canvas/BottomPanel/GameDetails/AmountPanel/BestWonAmount").GetComponent<Text> ().text 
 			= Constants.CurrencyString(PlayerProfile.BestWonAmount);
 
-		tTempGO = GameObject.Find ("Canvas/BottomPanel/GameDetails/BestHand/CardPanel");
+		tCardPanel = GameObject.Find ("Canvas/BottomPanel/GameDetails/BestHand/CardPanel");
 		// An empty best hand shows sprite 52 in all five slots, so the cards array needs at least
 		// 53 entries.
 		if (PlayerProfile.BestHand == string.Empty)
 		{
-			tTempGO.transform.GetChild(0).GetComponent<Image>().sprite = cards[52];
-			tTempGO.transform.GetChild(1).GetComponent<Image>().sprite = cards[52];
-			tTempGO.transform.GetChild(2).GetComponent<Image>().sprite = cards[52];
-			tTempGO.transform.GetChild(3).GetComponent<Image>().sprite = cards[52];
-			tTempGO.transform.GetChild(4).GetComponent<Image>().sprite = cards[52];
+			tCardPanel.transform.GetChild(0).GetComponent<Image>().sprite = cards[52];
+			tCardPanel.transform.GetChild(1).GetComponent<Image>().sprite = cards[52];
+			tCardPanel.transform.GetChild(2).GetComponent<Image>().sprite = cards[52];
+			tCardPanel.transform.GetChild(3).GetComponent<Image>().sprite = cards[52];
+			tCardPanel.transform.GetChild(4).GetComponent<Image>().sprite = cards[52];
 		}
 		else
 		{
 			// The best hand is stored as five colon-separated indices into cards, for example
 			// "0:13:26:39:51".
 			string[] tBestHand = PlayerProfile.BestHand.Split(':');
-			tTempGO.transform.GetChild(0).GetComponent<Image>().sprite = cards[int.Parse(tBestHand[0])];
-			tTempGO.transform.GetChild(1).GetComponent<Image>().sprite = cards[int.Parse(tBestHand[1])];
-			tTempGO.transform.GetChild(2).GetComponent<Image>().sprite = cards[int.Parse(tBestHand[2])];
-			tTempGO.transform.GetChild(3).GetComponent<Image>().sprite = cards[int.Parse(tBestHand[3])];
-			tTempGO.transform.GetChild(4).GetComponent<Image>().sprite = cards[int.Parse(tBestHand[4])];
+			tCardPanel.transform.GetChild(0).GetComponent<Image>().sprite = cards[int.Parse(tBestHand[0])];
+			tCardPanel.transform.GetChild(1).GetComponent<Image>().sprite = cards[int.Parse(tBestHand[1])];
+			tCardPanel.transform.GetChild(2).GetComponent<Image>().sprite = cards[int.Parse(tBestHand[2])];
+			tCardPanel.transform.GetChild(3).GetComponent<Image>().sprite = cards[int.Parse(tBestHand[3])];
+			tCardPanel.transform.GetChild(4).GetComponent<Image>().sprite = cards[int.Parse(tBestHand[4])];
 		}
 
 		// show earning and losing popup in main menu

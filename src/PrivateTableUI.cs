@@ -14,7 +14,6 @@ public class PrivateTableUI : MonoBehaviour
     public GameObject uiOverlay;
 
     private string joiningId = string.Empty;
-    private static Dictionary<string, int> dt;
 
     public void BtnShowPrivateTablePanel()
     {
@@ -45,12 +44,12 @@ public class PrivateTableUI : MonoBehaviour
         }
     }
 
-    void OnRoomJoin(Connection ctp)
+    void OnRoomJoin(Connection connection)
     {
         BtnHidePrivateTablePanel();
 
-        Game.gameConnection = ctp;
-        ctp.OnMessage += OnMessageReceived;
+        Game.gameConnection = connection;
+        connection.OnMessage += OnMessageReceived;
     }
 
     /// <summary>
