@@ -40,7 +40,7 @@ public class Cangear : MonoBehaviour
 
     private void OnDestroy()
     {
-        if(connection != null && connection.Connected == true)
+        if(connection != null && connection.Connected)
         {
             connection.Disconnect();
         }
@@ -48,7 +48,7 @@ public class Cangear : MonoBehaviour
 
     private void OnApplicationQuit()
     {
-        if (connection != null && connection.Connected == true)
+        if (connection != null && connection.Connected)
         {
             connection.Disconnect();
         }
@@ -101,7 +101,7 @@ public class Cangear : MonoBehaviour
 
     public void CloseSettingWindow()
     {
-        if (connection != null && connection.Connected == true)
+        if (connection != null && connection.Connected)
         {
             connection.Disconnect();
         }
@@ -154,7 +154,7 @@ public class Cangear : MonoBehaviour
 
     private void Update()
     {
-        if (objectId != null && DoneSave == true)
+        if (objectId != null && DoneSave)
         {
             PlayerProfile.Coins -= coin_text;
             string msg = "Valid for " + coin_text  + ".\nCupon: " + objectId + "\nKeep it save";
@@ -164,7 +164,7 @@ public class Cangear : MonoBehaviour
             DoneSave = false;
             coinsInputField.text = string.Empty;
         }
-        else if (DoneSave == true && objectId == null)
+        else if (DoneSave && objectId == null)
         {
             DoneSave = false;
             msgBox.Show("Network error.\nTry again later.", null, PokerUI.MessageBoxType.NONE, true);

@@ -85,13 +85,13 @@ public class SignUp : MonoBehaviour
     public static bool IsFirstWordNumber(string text)
     {
         MatchCollection matchCollection = Regex.Matches(text, @"^\d");
-        return (matchCollection.Count > 0) ? true : false;
+        return matchCollection.Count > 0;
     }
 
     public static bool IsContainOnlyAlphaNum(string text)
     {
         // Anchored at both ends, so one match means the whole string passes.
         MatchCollection matchCollection = Regex.Matches(text, @"^[A-Za-z0-9\[\]]*$");
-        return (matchCollection.Count > 0) ? true : false;
+        return matchCollection.Count > 0;
     }
 }
