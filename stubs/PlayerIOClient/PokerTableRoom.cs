@@ -133,7 +133,7 @@ namespace PlayerIOClient
         void Ready(RoomUser user)
         {
             TablePlayer p = new TablePlayer { Uid = user.ConnectUserId, User = user, Late = tournament && state == PLAYING };
-            p.Id = tournament ? (object)nextNum++ : p.Uid;
+            p.Id = tournament ? nextNum++ : p.Uid;
             foreach (TablePlayer other in people)
             {
                 if (other.User != null) other.User.Send("UserJoined", p.Id, p.Uid);
@@ -196,7 +196,7 @@ namespace PlayerIOClient
         void AddBot(int chips)
         {
             TablePlayer bot = new TablePlayer { Uid = "simplebot" + (++botCount) };
-            bot.Id = tournament ? (object)nextNum++ : bot.Uid;
+            bot.Id = tournament ? nextNum++ : bot.Uid;
             Dictionary<string, object> row = GameServer.PlayerObject(bot.Uid);
             row["nickname"] = "Bot" + botCount;
             row["avatar"] = (long)(botCount % 2);
@@ -435,8 +435,8 @@ namespace PlayerIOClient
             int share = pot / winners.Count, excess = pot % winners.Count;
             if (winners.Count == 1)
             {
-                int[] k = winners[0].Best;
-                Play("PotWon", 0, winners[0].Id, pot, k[0], k[1], k[2], k[3], k[4], HandEvaluator.Name(top));
+                int[] best = winners[0].Best;
+                Play("PotWon", 0, winners[0].Id, pot, best[0], best[1], best[2], best[3], best[4], HandEvaluator.Name(top));
             }
             else
             {
