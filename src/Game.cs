@@ -31,9 +31,6 @@ public class Game : MonoBehaviour
     /// server seat 4 gives -2, and server seat 0 then shows at (0 - 2) % 5 = -2, plus 5 = 3.
     /// </summary>
     public static int seatRotation = 0;
-    public Game()
-    {
-    }
     private static Game _instance = null;
 
     // Server data
@@ -86,7 +83,7 @@ public class Game : MonoBehaviour
 
     #region Instance Variables
 
-    // Roompay rules
+    // Room play rules
     int startWaitTime = 5000;
     int moveTimeLimit = 15000;
     int middleSeat = 3;
@@ -647,19 +644,17 @@ public class Game : MonoBehaviour
 
     void GameStatus(Message msg)
     {
-        int n = msg.GetInt(1);
-
-        curState = (TableState)n;
+        curState = (TableState)msg.GetInt(1);
 
         // Player data
         string playerData = msg.GetString(0);
         // Each entry has the form "id:nick:seat:buyIn". Empty entries come from a trailing comma
         // and are skipped. Seat -1 means the player is watching and is not placed.
-        string[] players = playerData.Split(',');
-        for (int i = 0; i < players.Length; ++i)
+        string[] playerArr = playerData.Split(',');
+        for (int i = 0; i < playerArr.Length; ++i)
         {
-            if (string.IsNullOrEmpty(players[i])) continue;
-            string[] pData = players[i].Split(':');
+            if (string.IsNullOrEmpty(playerArr[i])) continue;
+            string[] pData = playerArr[i].Split(':');
             string pId = pData[0];
 
             int seat, buyIn;
@@ -688,8 +683,7 @@ public class Game : MonoBehaviour
         if (curState == TableState.PLAYING)
         {
             GameMessageManager._instance.DisplayMessage("Wait for next round", false, 2);
-            int r = msg.GetInt(2);
-            curRound = (Round)r;
+            curRound = (Round)msg.GetInt(2);
             currentTurn = msg.GetInt(3);
             // Turn index into activePlayers. The list order must match the server's, because
             // currentTurn indexes it directly.
@@ -700,8 +694,7 @@ public class Game : MonoBehaviour
             // Active players
             for (int i = 0; i < aps.Length; ++i)
             {
-                string ap = aps[i];
-                activePlayers.Add(ap);
+                activePlayers.Add(aps[i]);
             }
 
             // If not first round, also deal community cards
@@ -735,9 +728,9 @@ public class Game : MonoBehaviour
 
                 if (int.TryParse(potsValue[i], out pV))
                 {
-                    GameObject p = Instantiate(potPrefab);
-                    p.transform.SetParent(potParent, false);
-                    PokerPot pokerpot = p.GetComponent<PokerPot>();
+                    GameObject pot = Instantiate(potPrefab);
+                    pot.transform.SetParent(potParent, false);
+                    PokerPot pokerpot = pot.GetComponent<PokerPot>();
                     pokerpot.SetMoney(pV);
                     pots.Add(pokerpot);
                 }
@@ -1200,9 +1193,9 @@ public class Game : MonoBehaviour
             // pot at index 0, so pots[0] is always the pot that later kind-1 ops pay into.
             if (ops[i].StartsWith("0") || pots.Count == 0)
             {
-                GameObject p = Instantiate(potPrefab);
-                p.transform.SetParent(potParent, false);
-                PokerPot pokerpot = p.GetComponent<PokerPot>();
+                GameObject pot = Instantiate(potPrefab);
+                pot.transform.SetParent(potParent, false);
+                PokerPot pokerpot = pot.GetComponent<PokerPot>();
                 pokerpot.SetMoney(0);
 
                 pots.Insert(0, pokerpot);
@@ -1420,21 +1413,21 @@ public class Game : MonoBehaviour
             var split = draws[i].Split(',');
             string pId = split[0];
 
-            int a = amt;
+            int move = amt;
 
             // A split pot gives each listed player the same share. The player named in excessId
             // also receives the leftover amount.
             if (excessId == pId)
         {
-                a += excessAmt;
+                move += excessAmt;
             }
 
-            SetMoney(players[pId], players[pId].handMoney + a);
+            SetMoney(players[pId], players[pId].handMoney + move);
 
-            seats[players[pId].seat].GetComponent<PlayerSpot>().TweenTokensFromPot(a, tokenPrefab, pots[potId].transform);
+            seats[players[pId].seat].GetComponent<PlayerSpot>().TweenTokensFromPot(move, tokenPrefab, pots[potId].transform);
             if (pId == selfId)
             {
-                players[pId].totalMoney += a;
+                players[pId].totalMoney += move;
         }
             // Show crown on the winner's seat
             seats[players[pId].seat].SendMessage("ShowCrown");
@@ -1452,7 +1445,7 @@ public class Game : MonoBehaviour
             seats[players[playerId].seat].SendMessage("ShowMessage", message);
         }
 
-        ChatManager.instance.FeedTextToChatHistory(string.Format("{0}:{1}:{2}", players[selfId].Nickname, players[playerId].Nickname, message));
+        ChatManager.instance.FeedTextToChatHistory(string.Format(TextConstants.GAME_CHAT_FORMAT, players[selfId].Nickname, players[playerId].Nickname, message));
     }
 
     void OutOfMoney()

@@ -229,7 +229,7 @@ public class Tournament : MonoBehaviour {
         void BtnTakeSeat(string seat)
         {
             // If parsing fails, seatForBuyIn is 0 and the buy-in panel still opens, aimed at
-            // server seat 0 after rotation.
+            // the server seat behind on-screen seat 0.
             if (!int.TryParse(seat, out seatForBuyIn))
             {
                 Debug.LogError("Seat number is not int : " + seat);
@@ -583,8 +583,7 @@ public class Tournament : MonoBehaviour {
 
         void GameStatus(Message msg)
         {
-            int state = msg.GetInt(1);
-            curState = (TableState)(state);
+            curState = (TableState)msg.GetInt(1);
             string playerStr = msg.GetString(0);
             // Each ',' entry is "id:nick:seat:stake". A seat of -1 means the player is not seated.
             // Entries that fail to parse are skipped.
@@ -695,7 +694,7 @@ public class Tournament : MonoBehaviour {
                 {
                     // The acting player's id is saved before removal so the local player's buttons
                     // can be disabled if they were acting.
-                    int prevTurn = (currentTurn == -1) ? -1 : activePlayers[currentTurn];
+                    int activePlayerIdBeforeDeletion = (currentTurn == -1) ? -1 : activePlayers[currentTurn];
                     int playerTurn = activePlayers.IndexOf(pId);
                     if (playerTurn != -1)
                     {
@@ -714,7 +713,7 @@ public class Tournament : MonoBehaviour {
                         if (activePlayers.Count < 2)
                         {
                             timer.StopCountdown();
-                            if (prevTurn == selfId)
+                            if (activePlayerIdBeforeDeletion == selfId)
                             {
                                 DisablePublicButton();
                                 DisableTurnButtons();
@@ -970,14 +969,14 @@ public class Tournament : MonoBehaviour {
         /// </summary>
         void PotOps(string data)
         {
-            string[] pots = data.Split(';');
+            string[] ops = data.Split(';');
             //Operations are dependent on sequence
-            for (int i = 0; i < pots.Length; i++)
+            for (int i = 0; i < ops.Length; i++)
             {
                 // A pot is also created when none exists yet, so a collect entry always has a
                 // pots[0] to add to. New pots are inserted at the front, so pots[0] is always the
                 // newest pot.
-                if (pots[i].StartsWith("0") || this.pots.Count == 0)
+                if (ops[i].StartsWith("0") || this.pots.Count == 0)
                 {
                     GameObject pot = Instantiate<GameObject>(potPrefab);
                     pot.transform.SetParent(potParent, false);
@@ -985,9 +984,9 @@ public class Tournament : MonoBehaviour {
                     pp.SetMoney(0);
                     this.pots.Insert(0, pp);
                 }
-                if (pots[i].StartsWith("1")) //Collect tokens
+                if (ops[i].StartsWith("1")) //Collect tokens
                 {
-                    string[] collectArr = pots[i].Split(':');
+                    string[] collectArr = ops[i].Split(':');
                     int seatId = int.Parse(collectArr[1]);
                     // Seats in pot operations come in server numbering and are rotated to
                     // on-screen seats, like every other seat in the protocol.
@@ -1003,9 +1002,9 @@ public class Tournament : MonoBehaviour {
                     this.pots[0].AddMoney(collAmt, seats[seatIndex].transform);
                     seats[seatIndex].GetComponent<PlayerSpot>().TweenTokensToPot(collAmt, tokenPrefab, this.pots[0].transform);
                 }
-                else if (pots[i].StartsWith("2")) //Return tokens
+                else if (ops[i].StartsWith("2")) //Return tokens
                 {
-                    string[] returnArr = pots[i].Split(':');
+                    string[] returnArr = ops[i].Split(':');
                     int seatId = int.Parse(returnArr[1]);
                     int seatIndex = (seatId + seatRotation) % MAX_SEAT;
                     if (seatIndex < 0)
@@ -1070,15 +1069,15 @@ public class Tournament : MonoBehaviour {
 
         void HoleCards(string data)
         {
-            string[] cards = data.Split(';');
-            for (int i = 0; i < cards.Length; i++)
+            string[] holes = data.Split(';');
+            for (int i = 0; i < holes.Length; i++)
             {
-                if (string.IsNullOrEmpty(cards[i]))
+                if (string.IsNullOrEmpty(holes[i]))
                 {
                     continue;
                 }
                 int pId, c1, c2;
-                string[] hand = cards[i].Split(',');
+                string[] hand = holes[i].Split(',');
                 if (int.TryParse(hand[0], out pId) && int.TryParse(hand[1], out c1) && int.TryParse(hand[2], out c2))
                 {
                     players[pId].SetHand(c1, c2);
@@ -1159,9 +1158,7 @@ public class Tournament : MonoBehaviour {
         void PotDraw(int potId, int amt, string data, int excessAmt, int excessId)
         {
             Debug.Log(data);
-            // This local array shadows the players field, so the dictionary is reached through
-            // this.players in this method.
-            string[] players = data.Split(';');
+            string[] draws = data.Split(';');
             for (int i = 0; i < communityCardTs.Length; i++)
             {
                 communityCardTs[i].GetComponent<SpriteRenderer>().color = new Color(0.5f, 0.5f, 0.5f, 1f);
@@ -1170,12 +1167,12 @@ public class Tournament : MonoBehaviour {
             {
                 playerCardTs[i].GetComponent<SpriteRenderer>().color = new Color(0.5f, 0.5f, 0.5f, 1f);
             }
-            for (int i = 0; i < players.Length; i++)
+            for (int i = 0; i < draws.Length; i++)
             {
-                string[] info = players[i].Split(',');
+                string[] info = draws[i].Split(',');
                 int pId = -1;
-                // If the id does not parse, pId stays at the -1 it started with... TryParse sets
-                // it to 0 on failure, so the lookup uses id 0.
+                // If the id does not parse, TryParse sets pId to 0, not the -1 it started with, so
+                // the lookup uses id 0.
                 int.TryParse(info[0], out pId);
                 int move = amt;
                 // An uneven split gives the leftover excessAmt to excessId alone; every listed
@@ -1203,7 +1200,7 @@ public class Tournament : MonoBehaviour {
             }
             // The local player's nickname is sent first, so the chat history can tell your own
             // messages apart.
-            ChatManager.instance.FeedTextToChatHistory(string.Format("{0}:{1}:{2}", players[selfId].Nickname, players[playerId].Nickname, message));
+            ChatManager.instance.FeedTextToChatHistory(string.Format(TextConstants.GAME_CHAT_FORMAT, players[selfId].Nickname, players[playerId].Nickname, message));
         }
 
         void OutOfMoney()
